@@ -22,7 +22,7 @@ namespace CALBETEC.Mercury.Common
         /// <param name="work">The work.</param>
         /// <param name="arg1">The argument1.</param>
         /// <returns>Closure</returns>
-        public static Func<TRet> Curry<TRet, TArg1>(Func<TArg1, TRet> work, TArg1 arg1)
+        public static Func<TRet> Curry<TRet, TArg1>(this Func<TRet, TArg1> work, TArg1 arg1)
         {
             // The argument is captured when Curry is called, so later reassigning the caller's
             // variable does not change what the closure passes. The work itself runs again on
@@ -50,7 +50,7 @@ namespace CALBETEC.Mercury.Common
         /// <param name="arg1">The argument1.</param>
         /// <param name="arg2">The argument2.</param>
         /// <returns>Closure</returns>
-        public static Func<TRet> Curry<TRet, TArg1, TArg2>(Func<TArg1, TArg2, TRet> work, TArg1 arg1, TArg2 arg2)
+        public static Func<TRet> Curry<TRet, TArg1, TArg2>(this Func<TRet, TArg1, TArg2> work, TArg1 arg1, TArg2 arg2)
         {
             // Both arguments are evaluated once, here, and passed unchanged on every invoke.
             // Mutations made to a captured reference-type argument between invokes are still seen
@@ -80,7 +80,7 @@ namespace CALBETEC.Mercury.Common
         /// <param name="arg2">The argument2.</param>
         /// <param name="arg3">The argument3.</param>
         /// <returns>Closure</returns>
-        public static Func<TRet> Curry<TRet, TArg1, TArg2, TArg3>(Func<TArg1, TArg2, TArg3, TRet> work, TArg1 arg1, TArg2 arg2, TArg3 arg3)
+        public static Func<TRet> Curry<TRet, TArg1, TArg2, TArg3>(this Func<TRet, TArg1, TArg2, TArg3> work, TArg1 arg1, TArg2 arg2, TArg3 arg3)
         {
             // Same capture rule as the smaller overloads. Each call builds a new delegate, so two
             // closures over equal arguments are distinct objects.
@@ -96,7 +96,7 @@ namespace CALBETEC.Mercury.Common
         /// <param name="arg3">The argument3.</param>
         /// <param name="arg4">The argument4.</param>
         /// <returns>Closure</returns>
-        public static Func<TRet> Curry<TRet, TArg1, TArg2, TArg3, TArg4>(Func<TArg1, TArg2, TArg3, TArg4, TRet> work, TArg1 arg1, TArg2 arg2, TArg3 arg3, TArg4 arg4)
+        public static Func<TRet> Curry<TRet, TArg1, TArg2, TArg3, TArg4>(this Func<TRet, TArg1, TArg2, TArg3, TArg4> work, TArg1 arg1, TArg2 arg2, TArg3 arg3, TArg4 arg4)
         {
             // This is the largest arity offered. Binding more values means packing them into one
             // argument or nesting these closures.

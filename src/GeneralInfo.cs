@@ -291,11 +291,11 @@ namespace CALBETEC.Mercury.Common
             {
                 orderType = OrderType.Web;
             }
-            else if (msgWireServieID == (int) CALBETEC.Mercury.Common.WireServices.DOVE)
+            else if (msgWireServieID == (int) CALBETEC.Mercury.Common.WireServiceID.DOV)
             {
                 orderType = OrderType.DOV;
             }
-            else if (msgWireServieID == (int) CALBETEC.Mercury.Common.WireServices.BLMI)
+            else if (msgWireServieID == (int) CALBETEC.Mercury.Common.WireServiceID.BLM)
             {
                 orderType = OrderType.BLM;
             }

@@ -76,7 +76,7 @@ namespace CALBETEC.Mercury.Common
 
         public static string GetMercuryApplicationPath()
         {
-            return Environment.CurrentDirectory;
+            return Environment.CurrentDirectory + Path.DirectorySeparatorChar;
         }
 
 		public static InstallationType GetInstallationType()

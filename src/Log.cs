@@ -5,7 +5,7 @@ using System.Runtime.ExceptionServices;
 using System.IO;
 
 using log4net;
-using log4net.spi;
+using log4net.Core;
 
 namespace CALBETEC.Mercury.Common
 {
@@ -191,7 +191,7 @@ namespace CALBETEC.Mercury.Common
 			// setup the thread context
 			log4net.MDC.Set("machine", Environment.MachineName);
 
-			LoggingEvent logEvent = new log4net.spi.LoggingEvent(_thisClassFullName, _log.Logger.Repository, _log.Logger.Name, level, message, ex);
+			LoggingEvent logEvent = new log4net.Core.LoggingEvent(typeof(Log), _log.Logger.Repository, _log.Logger.Name, level, message, ex);
 
 			// Milliseconds since system start as an int. It wraps to negative after about 24.9
 			// days, so only differences between nearby entries are meaningful.
@@ -246,7 +246,7 @@ namespace CALBETEC.Mercury.Common
 				switch (level)
 				{
 				case LogLevel.Debug:
-					if (_log.Logger.IsEnabledFor(Level.DEBUG))
+					if (_log.Logger.IsEnabledFor(Level.Debug))
 					{
 						if (formatDataToHex)
 						{
@@ -261,11 +261,11 @@ namespace CALBETEC.Mercury.Common
 							message = String.Format(message, args);
 						}
 
-						_log.Logger.Log(ConstructLoggingEvent(Level.DEBUG, message, data, ex, writeToEventLog));
+						_log.Logger.Log(ConstructLoggingEvent(Level.Debug, message, data, ex, writeToEventLog));
 					}
 					break;
 				case LogLevel.Verbose:
-					if (_log.Logger.IsEnabledFor(Level.VERBOSE))
+					if (_log.Logger.IsEnabledFor(Level.Verbose))
 					{
 						if (formatDataToHex)
 						{
@@ -278,11 +278,11 @@ namespace CALBETEC.Mercury.Common
 							message = String.Format(message, args);
 						}
 
-						_log.Logger.Log(ConstructLoggingEvent(Level.VERBOSE, message, data, ex, writeToEventLog));
+						_log.Logger.Log(ConstructLoggingEvent(Level.Verbose, message, data, ex, writeToEventLog));
 					}
 					break;
 				case LogLevel.Info:
-					if (_log.Logger.IsEnabledFor(Level.INFO))
+					if (_log.Logger.IsEnabledFor(Level.Info))
 					{
 						if (formatDataToHex)
 						{
@@ -295,11 +295,11 @@ namespace CALBETEC.Mercury.Common
 							message = String.Format(message, args);
 						}
 
-						_log.Logger.Log(ConstructLoggingEvent(Level.INFO, message, data, ex, writeToEventLog));
+						_log.Logger.Log(ConstructLoggingEvent(Level.Info, message, data, ex, writeToEventLog));
 					}
 					break;
 				case LogLevel.Warn:
-					if (_log.Logger.IsEnabledFor(Level.WARN))
+					if (_log.Logger.IsEnabledFor(Level.Warn))
 					{
 						if (formatDataToHex)
 						{
@@ -312,11 +312,11 @@ namespace CALBETEC.Mercury.Common
 							message = String.Format(message, args);
 						}
 
-						_log.Logger.Log(ConstructLoggingEvent(Level.WARN, message, data, ex, writeToEventLog));
+						_log.Logger.Log(ConstructLoggingEvent(Level.Warn, message, data, ex, writeToEventLog));
 					}
 					break;
 				case LogLevel.Error:
-					if (_log.Logger.IsEnabledFor(Level.ERROR))
+					if (_log.Logger.IsEnabledFor(Level.Error))
 					{
 						if (formatDataToHex)
 						{
@@ -329,7 +329,7 @@ namespace CALBETEC.Mercury.Common
 							message = String.Format(message, args);
 						}
 
-						_log.Logger.Log(ConstructLoggingEvent(Level.ERROR, message, data, ex, writeToEventLog));
+						_log.Logger.Log(ConstructLoggingEvent(Level.Error, message, data, ex, writeToEventLog));
 					}
 					break;
 				default:
@@ -420,11 +420,11 @@ namespace CALBETEC.Mercury.Common
 		{
 			switch (level)
 			{
-				case LogLevel.Debug: return _log.Logger.IsEnabledFor(Level.DEBUG);
-				case LogLevel.Verbose: return _log.Logger.IsEnabledFor(Level.VERBOSE);
-				case LogLevel.Info: return _log.Logger.IsEnabledFor(Level.INFO);
-				case LogLevel.Warn: return _log.Logger.IsEnabledFor(Level.WARN);
-				case LogLevel.Error: return _log.Logger.IsEnabledFor(Level.ERROR);
+				case LogLevel.Debug: return _log.Logger.IsEnabledFor(Level.Debug);
+				case LogLevel.Verbose: return _log.Logger.IsEnabledFor(Level.Verbose);
+				case LogLevel.Info: return _log.Logger.IsEnabledFor(Level.Info);
+				case LogLevel.Warn: return _log.Logger.IsEnabledFor(Level.Warn);
+				case LogLevel.Error: return _log.Logger.IsEnabledFor(Level.Error);
 				default:
 					WriteEventLogEntry(EVENT_LOG_NAME, Environment.MachineName, _thisClassFullName, "Invalid log level specified: " + level + ".  This should be an impossible condition, something must be seriously wrong!");
 					// An unknown level is reported and counted as enabled.

@@ -95,34 +95,34 @@ namespace CALBETEC.Mercury.Common
 
             switch ((MercuryErrorCode)errorID)
             {
-                case MercuryErrorCode.GENERAL_SETTING_MISSING:
+                case MercuryErrorCode.MissingUserName:
                     desc = stringMgr.GetString("IDLS_ENTER_NAME");
                     break;
-                case MercuryErrorCode.GENERAL_ENTER_PASSWORD:
+                case MercuryErrorCode.MissingPassword:
                     desc = stringMgr.GetString("IDLS_ENTER_PASSWORD");
                     break;
-                case MercuryErrorCode.GENERAL_LOGIN_FAILED:
+                case MercuryErrorCode.LoginFailed:
                     desc = stringMgr.GetString("IDLS_LOGIN_FAILED");
                     break;
-                case MercuryErrorCode.GENERAL_UNKNOWN_ERROR:
+                case MercuryErrorCode.Unknown:
                     desc = stringMgr.GetString("IDLS_UNKNOWN_ERROR");
                     break;
-                case MercuryErrorCode.GENERAL_USER_LOCKED:
+                case MercuryErrorCode.AccessDenied:
                     desc = stringMgr.GetString("IDLS_ACCESS_DENIED");
                     break;
-                case MercuryErrorCode.DAO_UNKNOWN_ERROR:
+                case MercuryErrorCode.DatabaseError:
                     desc = stringMgr.GetString("IDLS_DATABASE_ERROR");
                     break;
-                case MercuryErrorCode.GENERAL_FAILED_READ_FILE:
+                case MercuryErrorCode.FileNotFound:
                     desc = stringMgr.GetString("IDLS_FILE_NOT_FOUND");
                     break;
-                case MercuryErrorCode.GENERAL_MISSING_CONFIG_SETTING:
+                case MercuryErrorCode.MissingConfigurationSetting:
                     desc = stringMgr.GetString("IDLS_MISSING_CONFIGURATION_SETTING");
                     break;
-                case MercuryErrorCode.GENERAL_CUSTOMER_ID_IN_USE:
+                case MercuryErrorCode.CustomerIDInUse:
                     desc = stringMgr.GetString("IDLS_CUST_ID_IN_USE");
                     break;
-                case MercuryErrorCode.GENERAL_ORDER_ADDED_TO_ROUTE:
+                case MercuryErrorCode.OrderAlreadyAddedToRoute:
                     desc = stringMgr.GetString("IDLS_OrderAlreadyAddedToRoute");
                     break;
                 default:

@@ -3,11 +3,6 @@ namespace CALBETEC.Mercury.Common{
 	using System;
 
 	/// <summary>
-	/// Valid credit card types
-	/// </summary>
-	public enum CreditCardType {Invalid, Amex, DinersClub, Discover, MasterCard, Visa};
-
-	/// <summary>
 	/// Base credit card utility functions
 	/// </summary>
 	public class CreditCardUtil 	{
