@@ -113,6 +113,10 @@ namespace CALBETEC.Mercury.Common
 				this.m_result = WorkResult.Error;
 				this.m_error = exception;
 			}
+			// After a timeout the dialog has already closed and its window handle is gone, so there is
+			// nothing left to close.
+			if (!this.IsHandleCreated)
+				return;
 			// Since we are currently on a background thread, we need to marshal the call to close the dialog box.
 			this.Invoke(new MethodInvoker(() =>
 			                              	{
