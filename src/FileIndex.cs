@@ -329,9 +329,9 @@ namespace CALBETEC.Mercury.Common
 									}
 									else
 									{
-										// The default folder is only assigned here.
-										// PHYSICAL_FILE_NAME is not built in this branch.
+										// Without a path the file goes to the default folder.
 										file.FilePath = LocalConfiguration.GetMercuryApplicationPath() + "FileIndex\\";
+										if (!file.IsFILE_NAMENull()) file.PHYSICAL_FILE_NAME = file.FilePath + file.FILE_NAME;
 									}
 
 									// Check extension
