@@ -1,5 +1,6 @@
 using System;
 using CALBETEC.Mercury.Common;
+using CALBETEC.Mercury.Common.Data;
 
 namespace CALBETEC.Mercury.Example
 {
@@ -18,6 +19,15 @@ namespace CALBETEC.Mercury.Example
 				+ ", " + CreditCardUtil.XOutCardNumber("4111111111111111"));
 			Console.WriteLine("Error 9999: " + MercuryException.GetErrorDescription(MercuryErrorCode.DatabaseError));
 			Console.WriteLine("Command timeout: " + new GeneralSystemConfiguration().DataAccessCommandTimeout + " s");
+
+			// Through the SQL Server stand-in (bash stubs/services.sh start).
+			Console.WriteLine("Next order counter: " + DataAccess.GetNextCounter("EXAMPLE_ORDER"));
+			GeneralInfo.Instance.Load();
+			foreach (Store store in GeneralInfo.Instance.Stores)
+				Console.WriteLine("Store " + store.ID + ": wire service " + store.WireService.Name);
+			foreach (WireService service in GeneralInfo.Instance.WireServices)
+				Console.WriteLine("Wire service " + service.ID + ": " + service.Abbreviation + " " + service.Name
+					+ ", exchange rate " + service.ExchangeRate);
 		}
 	}
 }

@@ -14,13 +14,13 @@ start)
 	pg_lsclusters -h | grep -q "^$version main .* online" || pg_ctlcluster "$version" main start
 	until as_postgres pg_isready -q; do sleep 1; done
 	as_postgres psql -tAc "SELECT 1 FROM pg_roles WHERE rolname = 'root'" | grep -q 1 || as_postgres createuser -s root
+	[ -f "$pidfile" ] && kill "$(cat "$pidfile")" 2>/dev/null || true
 	for db in Store CALBETEC MERCURY_LOG User_Data; do
-		dropdb --if-exists "$db"
+		dropdb --if-exists --force "$db"
 		createdb "$db"
 	done
 	psql -v ON_ERROR_STOP=1 -q -d Store -f "$root/src/Database/Store.sql"
 	dotnet build -nologo -v q "$root/stubs/SqlServer/SqlServerStandIn.csproj"
-	[ -f "$pidfile" ] && kill "$(cat "$pidfile")" 2>/dev/null || true
 	nohup dotnet "$root/stubs/SqlServer/bin/Debug/net10.0/SqlServerStandIn.dll" > /tmp/mercury-sqlserver-standin.log 2>&1 &
 	echo $! > "$pidfile"
 	until (exec 3<>/dev/tcp/127.0.0.1/1433) 2>/dev/null; do sleep 1; done

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net.NetworkInformation;
 using System.Xml;
 using CALBETEC.Mercury.Common;
+using CALBETEC.Mercury.Common.Data;
 using Microsoft.Win32;
 using Xunit;
 
@@ -32,8 +33,50 @@ namespace CALBETEC.Mercury.Common.Tests
 		public void SetAll(string name, StringCollection values) { SetXmlSetting(Settings, name, values); }
 	}
 
+	/// <summary>A caller's configuration class over one group of database settings.</summary>
+	public class ShopDatabaseConfiguration : LocalConfiguration
+	{
+		public ConfigDataSet Settings;
+
+		protected override void Load()
+		{
+			Settings = LoadDatabaseSettings(ConfigGroup.Fax);
+		}
+
+		public override void Save()
+		{
+			SaveDatabaseSettings(Settings);
+		}
+
+		public string Get(string name, string defaultValue) { return GetDatabaseSetting(Settings, name, defaultValue); }
+		public void Set(string name, string value) { SetDatabaseSetting(Settings, name, value); }
+		public System.Data.DataRow Stealth() { return LoadStealthConfigSettings(); }
+	}
+
 	public class ConfigurationTests
 	{
+		[Fact]
+		public void DatabaseSettingsLoadChangeSaveAndLoadAgain()
+		{
+			DataAccess.ExecuteNonQuery(Database.Store, System.Data.CommandType.Text, "DELETE FROM CONFIG_SETTING WHERE CONFIG_GROUP_ID = 4");
+			DataAccess.ExecuteNonQuery(Database.Store, System.Data.CommandType.Text, "INSERT INTO CONFIG_SETTING VALUES (4, 'Modem', 'COM1'), (4, 'Header', '')");
+			ShopDatabaseConfiguration config = new ShopDatabaseConfiguration();
+			Assert.Equal("COM1", config.Get("modem", "none"));
+			Assert.Equal("none", config.Get("Header", "none"));
+			Assert.Equal("none", config.Get("Retries", "none"));
+
+			config.Set("Modem", "COM2");
+			config.Set("Retries", "3");
+			config.Save();
+
+			ShopDatabaseConfiguration reloaded = new ShopDatabaseConfiguration();
+			Assert.Equal("COM2", reloaded.Get("Modem", "none"));
+			Assert.Equal("3", reloaded.Get("Retries", "none"));
+			Assert.Equal(3, new ConfigSettingDataAccess().GetConfigSettings(ConfigGroup.Fax).CONFIG_SETTING.Rows.Count);
+			Assert.Equal("http://localhost/mercurydirect", reloaded.Stealth()["API_URL"]);
+		}
+
+
 		[Fact]
 		public void GeneralSystemConfigurationLoadsAndSavesTheCommandTimeout()
 		{

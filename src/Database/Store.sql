@@ -373,6 +373,7 @@ CREATE FUNCTION AddressSave(addrID integer, cityID integer, stateProvinceID inte
 	indvOrgID integer, indvOrgTypCode varchar, primaryInd smallint, postalCode varchar, address varchar, verifiedInd smallint,
 	latitude varchar, longitude varchar, cityName varchar, stateName varchar, countryName varchar, firmName varchar,
 	description varchar) RETURNS SETOF integer AS $$
+#variable_conflict use_variable
 BEGIN
 	UPDATE ADDRESS a SET CITY_ID = cityID, STATE_PROV_ID = stateProvinceID, COUNTRY_ID = countryID, ADDR_TYP_ID = addressTypeID,
 		INDV_ORG_ID = indvOrgID, INDV_ORG_TYP_CD = indvOrgTypCode, PRIMARY_IND = primaryInd, POSTAL_CODE = coalesce(postalCode, ''),
@@ -455,12 +456,12 @@ $$ LANGUAGE sql;
 -- The rows a new shop's database holds.
 INSERT INTO WIRE_SERVICE (ID, NAME, ABBR, WIRE_EXCHANGE_RATE, CHART_MULTIPLIER) VALUES
 	(1, 'CALBETEC', 'CAL', 1.0000, 1.0000),
-	(2, 'Teleflora', 'TEL', 1.0000, 1.0000),
-	(3, 'American Floral Services', 'AFS', 1.0000, 1.0000),
-	(4, 'Dove', 'DOV', 1.0000, NULL),
-	(5, 'Bloomnet', 'BLM', 1.0000, NULL),
+	(2, 'Telegraph Relay', 'TEL', 1.0000, 1.0000),
+	(3, 'Associated Florist Service', 'AFS', 1.0000, 1.0000),
+	(4, 'Dove Relay', 'DOV', 1.0000, NULL),
+	(5, 'Blossom Network', 'BLM', 1.0000, NULL),
 	(6, 'Local Store', 'LOC', NULL, NULL),
-	(7, 'Flowers Canada', 'VNS', 1.3500, 1.0000);
+	(7, 'Northern Relay', 'VNS', 1.3500, 1.0000);
 INSERT INTO WIRE_PERCENT (ID, WIRE_SERVICE_ID, BASE_AMT, SENDER_PERCENT, WIRE_SERVICE_PERCENT) VALUES
 	(1, 1, 49.99, 20.00, 7.00),
 	(2, 1, 99999.99, 20.00, 5.00),
