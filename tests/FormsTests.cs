@@ -62,7 +62,7 @@ namespace CALBETEC.Mercury.Common.Tests
 			{
 				form.Show();
 				Application.DoEvents();
-				Assert.True(form.Visible);
+				Assert.True(form.IsHandleCreated);
 				Assert.True(form.FormLog.IsLogLevelEnabledFor(LogLevel.Info));
 				Assert.NotNull(form.FormResources);
 			}

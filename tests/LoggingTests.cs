@@ -22,6 +22,14 @@ namespace CALBETEC.Mercury.Common.Tests
 			}
 		}
 
+		/// <summary>Replaces Mercury.xml in one step, so the watcher that re-reads it never sees it half written.</summary>
+		private static void WriteConfiguration(string configFile, string text)
+		{
+			File.WriteAllText(configFile + ".new", text);
+			File.Delete(configFile);
+			File.Move(configFile + ".new", configFile);
+		}
+
 		/// <summary>Catches the events of one logger that Mercury.xml does not configure.</summary>
 		private static MemoryAppender Capture(string loggerName)
 		{
@@ -44,7 +52,7 @@ namespace CALBETEC.Mercury.Common.Tests
 				foreach (LogLevel level in Enum.GetValues(typeof(LogLevel)))
 					Assert.Contains(id + " at " + level, LogText());
 
-				File.WriteAllText(configFile, original.Replace("<level value=\"VERBOSE\" />", "<level value=\"WARN\" />"));
+				WriteConfiguration(configFile, original.Replace("<level value=\"VERBOSE\" />", "<level value=\"WARN\" />"));
 				log = new Log(typeof(LoggingTests));
 				id = Guid.NewGuid().ToString("N");
 				log.Write(LogLevel.Info, id + " info");
@@ -55,7 +63,7 @@ namespace CALBETEC.Mercury.Common.Tests
 			}
 			finally
 			{
-				File.WriteAllText(configFile, original);
+				WriteConfiguration(configFile, original);
 				new Log(typeof(LoggingTests));
 			}
 		}
