@@ -22,8 +22,9 @@ namespace CALBETEC.Mercury.Common
 		private const string EVENT_LOG_NAME = "Application";
 		private const string CONFIGURATION_FILENAME = "Mercury.xml";
 		/// <summary>
-		/// Passed to LoggingEvent as the boundary type, so log4net reports the caller's location
-		/// rather than a method of this class.
+		/// Names this class as the source of trace and event log entries. LoggingEvent takes
+		/// typeof(Log) as the boundary type, so log4net reports the caller's location rather than a
+		/// method of this class.
 		/// </summary>
 		private static readonly string _thisClassFullName = typeof(Log).FullName;
 		private static string _configurationFilename;

@@ -12,7 +12,6 @@
 // - SQL batches and sp_executesql go to PostgreSQL as they are, @name parameters included.
 // - Transaction manager requests begin, commit and roll back a PostgreSQL transaction.
 // - PostgreSQL errors come back as ERROR tokens, so the client throws SqlException.
-using System.Data;
 using System.Globalization;
 using System.Net.Sockets;
 using System.Text;
