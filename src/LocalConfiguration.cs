@@ -152,17 +152,17 @@ namespace CALBETEC.Mercury.Common
 			{
                 case MercurySettingType.Client:
 				{
-                    mercuryValue    = defaultValue;
+                    mercuryValue    = GetIniSetting(_mercuryPath + "client.ini", section, key, defaultValue);
 					break;
 				}
 				case MercurySettingType.Server:
 				{
-                    mercuryValue    = defaultValue;
+                    mercuryValue    = GetIniSetting(_mercuryPath + "server.ini", section, key, defaultValue);
 					break;
 				}
 				case MercurySettingType.CommPool:
 				{
-                    mercuryValue    = defaultValue;
+                    mercuryValue    = GetIniSetting(_mercuryPath + "commpool.ini", section, key, defaultValue);
 					break;
 				}
 				case MercurySettingType.DocCenter:
@@ -170,7 +170,7 @@ namespace CALBETEC.Mercury.Common
 					if(_docCenterFolderName.Length == 0)
 						_docCenterFolderName	= GetDocCenterFolderName();
 
-                    mercuryValue    = defaultValue;
+                    mercuryValue    = GetIniSetting(_mercuryPath + _docCenterFolderName + @"\mddocgenedit.ini", section, key, defaultValue);
 					break;
 				}
 				default:

@@ -128,7 +128,9 @@ namespace CALBETEC.Mercury.Common.Tests
 		[Fact]
 		public void StaticSettingsAndPaths()
 		{
-			Assert.Equal("fallback", LocalConfiguration.GetMercurySetting(MercurySettingType.Client, "Printing", "Printer", "fallback"));
+			File.WriteAllText(TestFiles.AppPath + "client.ini", "[Printing]\nPrinter=Front\n");
+			Assert.Equal("Front", LocalConfiguration.GetMercurySetting(MercurySettingType.Client, "Printing", "Printer", "fallback"));
+			Assert.Equal("fallback", LocalConfiguration.GetMercurySetting(MercurySettingType.Client, "Printing", "Tray", "fallback"));
 			Assert.Throws<ArgumentException>(() => LocalConfiguration.GetMercurySetting(MercurySettingType.Client, "", "Printer", "x"));
 			Assert.Equal(Environment.CurrentDirectory + Path.DirectorySeparatorChar, LocalConfiguration.GetMercuryApplicationPath());
 			Assert.Equal("DocCenter", LocalConfiguration.GetDocCenterFolderName());
