@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text;
+using System.Threading;
 using System.Web;
 using System.Web.Services.Protocols;
 using System.Xml;
@@ -22,12 +23,32 @@ namespace CALBETEC.Mercury.Common.Tests
 			}
 		}
 
-		/// <summary>Replaces Mercury.xml in one step, so the watcher that re-reads it never sees it half written.</summary>
+		/// <summary>
+		/// Replaces Mercury.xml in one step, so the watcher that re-reads it never sees it half written,
+		/// then waits until the watcher's re-reads are over: log4net drops what is logged while a re-read
+		/// replaces the appenders.
+		/// </summary>
 		private static void WriteConfiguration(string configFile, string text)
 		{
-			File.WriteAllText(configFile + ".new", text);
-			File.Delete(configFile);
-			File.Move(configFile + ".new", configFile);
+			log4net.Repository.ILoggerRepository repository = log4net.LogManager.GetRepository();
+			long lastReread = 0;
+			log4net.Repository.LoggerRepositoryConfigurationChangedEventHandler reread =
+				(sender, e) => Interlocked.Exchange(ref lastReread, DateTime.UtcNow.Ticks);
+			repository.ConfigurationChanged += reread;
+			try
+			{
+				File.WriteAllText(configFile + ".new", text);
+				File.Delete(configFile);
+				File.Move(configFile + ".new", configFile);
+				DateTime written = DateTime.UtcNow;
+				while (DateTime.UtcNow - written < TimeSpan.FromSeconds(5)
+					&& (Interlocked.Read(ref lastReread) == 0 || DateTime.UtcNow.Ticks - Interlocked.Read(ref lastReread) < TimeSpan.TicksPerSecond / 2))
+					Thread.Sleep(50);
+			}
+			finally
+			{
+				repository.ConfigurationChanged -= reread;
+			}
 		}
 
 		/// <summary>Catches the events of one logger that Mercury.xml does not configure.</summary>

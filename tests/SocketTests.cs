@@ -69,8 +69,13 @@ namespace CALBETEC.Mercury.Common.Tests
 			Assert.True(listener.Bindport(port));
 			listener.ListenOnNewThread();
 
+			// ListenOnNewThread returns before its thread listens: try again for a while until it accepts.
 			MercurySocketBase client = new MercurySocketBase();
-			client.Open("127.0.0.1", port);
+			for (int attempt = 1; ; attempt++)
+			{
+				try { client.Open("127.0.0.1", port, false, false); break; }
+				catch (MercuryException) when (attempt < 50) { Thread.Sleep(100); }
+			}
 			client.AddToSendBuffer("first");
 			client.AddToSendBuffer(" order");
 			Assert.Equal(15, client.SendBuffer());
