@@ -324,15 +324,14 @@ namespace CALBETEC.Mercury.Common
 										{
 											file.FilePath += "\\";
 										}
-										// Build the physical file path from the path and filename if it was supplied
-										if (!file.IsFILE_NAMENull()) file.PHYSICAL_FILE_NAME = file.FilePath + file.FILE_NAME;
 									}
 									else
 									{
 										// Without a path the file goes to the default folder.
 										file.FilePath = LocalConfiguration.GetMercuryApplicationPath() + "FileIndex\\";
-										if (!file.IsFILE_NAMENull()) file.PHYSICAL_FILE_NAME = file.FilePath + file.FILE_NAME;
 									}
+									// Build the physical file path from the path and filename if it was supplied
+									if (!file.IsFILE_NAMENull()) file.PHYSICAL_FILE_NAME = file.FilePath + file.FILE_NAME;
 
 									// Check extension
 									if (file.IsFileExtensionNull())
