@@ -151,34 +151,40 @@ namespace CALBETEC.Mercury.Common.CryptoLibrary
 		{
 			SymmetricAlgorithm algorithm	= CryptoAlgorithms.GetSymmetricProvider( type, key, iv );
 			CryptoStream cryptoStream		= null;
-			// translate
-			if( method == CryptoMethod.Decrypt )
+			try
 			{
-				// Create a Stream that decrypts data read from given inStream and writes data to the given output Stream via 
-				// the TransformFinalBlock method.
-				cryptoStream = new CryptoStream( inStream, algorithm.CreateDecryptor(), CryptoStreamMode.Read );					
+				// translate
+				if( method == CryptoMethod.Decrypt )
+				{
+					// Create a Stream that decrypts data read from given inStream and writes data to the given output Stream via 
+					// the TransformFinalBlock method.
+					cryptoStream = new CryptoStream( inStream, algorithm.CreateDecryptor(), CryptoStreamMode.Read );					
 				
-				// write each byte from the crypto stream to the output stream.
-				int nextByte;				
-				while( ( nextByte = cryptoStream.ReadByte() ) != -1 )
-					outStream.WriteByte(( byte )nextByte ) ;								
+					// write each byte from the crypto stream to the output stream.
+					int nextByte;				
+					while( ( nextByte = cryptoStream.ReadByte() ) != -1 )
+						outStream.WriteByte(( byte )nextByte ) ;								
+				}
+				else
+				{
+					// create a Stream that encrypts data written to the given outStream and writes data to the output Stream via 
+					// the TransformFinalBlock method.
+					cryptoStream = new CryptoStream( outStream, algorithm.CreateEncryptor(), CryptoStreamMode.Write );
+
+					// write each byte from the in stream to the crypto stream.
+					int nextByte;
+					while( ( nextByte = inStream.ReadByte() ) != -1 )
+						cryptoStream.WriteByte( ( byte )nextByte ) ;								
+				}
+
+				cryptoStream.Close();
 			}
-			else
+			finally
 			{
-				// create a Stream that encrypts data written to the given outStream and writes data to the output Stream via 
-				// the TransformFinalBlock method.
-				cryptoStream = new CryptoStream( outStream, algorithm.CreateEncryptor(), CryptoStreamMode.Write );
-
-				// write each byte from the in stream to the crypto stream.
-				int nextByte;
-				while( ( nextByte = inStream.ReadByte() ) != -1 )
-					cryptoStream.WriteByte( ( byte )nextByte ) ;								
+				// close the streams, also when the crypting throws (such as a wrong key on decrypt)
+				inStream.Close();
+				outStream.Close();
 			}
-
-			// close the streams
-			cryptoStream.Close();
-			inStream.Close();
-			outStream.Close();
 		}//end _streamCrypting()
 		#endregion
 

@@ -30,19 +30,21 @@ namespace CALBETEC.Mercury.Common.CryptoLibrary
 		/// </summary>
 		public static byte[] GenerateRandomSalt( ushort saltSize )
 		{
-			RNGCryptoServiceProvider random = new RNGCryptoServiceProvider();
-			byte[] outBytes = new byte[saltSize];
-			random.GetNonZeroBytes(outBytes);
-			return outBytes;
+			using( RNGCryptoServiceProvider random = new RNGCryptoServiceProvider() )
+			{
+				byte[] outBytes = new byte[saltSize];
+				random.GetNonZeroBytes(outBytes);
+				return outBytes;
+			}
 		} // end GenerateRandomSalt()
 
 		/// <summary>
-		/// Generates and returns a psuedo random salt in byte format
+		/// Generates and returns a psuedo random salt in byte format, 16 to 31 bytes long
 		/// </summary>
 		public static byte[] GenerateRandomSalt()
 		{
 			Random ranNum = new Random();
-			return GenerateRandomSalt( (ushort)ranNum.Next( 4, 8 ) );
+			return GenerateRandomSalt( (ushort)ranNum.Next( 16, 32 ) );
 		} // end GenerateRandomSalt()
 
 		/// <summary>
