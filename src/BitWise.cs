@@ -18,8 +18,8 @@ namespace CALBETEC.Mercury.Common
 		}
 		public static int Unset(int flags, int bitPosition)
 		{
-			// Example: Unset(7, 2) = 7 & (0xFFFFFF ^ 2) = 5.
-			return (flags & (0xFFFFFF ^ (1<<(bitPosition-1))));
+			// Example: Unset(7, 2) = 7 & ~2 = 5.
+			return (flags & ~(1<<(bitPosition-1)));
 		}
 		public static int Flip(int flags, int bitPosition)
 		{

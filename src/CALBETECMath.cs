@@ -30,6 +30,8 @@ namespace CALBETEC.Mercury.Common
                     offset = amt < 0 ? ((decimal)-0.004) : ((decimal)0.004);
                     break;
                 case RoundingType.Truncate:
+                    offset = 0;
+                    break;
                 default:
                     offset = ((decimal)0.01) / 2;
                     break;

@@ -43,14 +43,15 @@ namespace CALBETEC.Mercury.Common
 			// we need to know what the application install directory is so that we can configure the Log4Net config file to look in the correct location.
 			string configPath = LocalConfiguration.GetMercuryApplicationPath();
 			// An empty application path falls back to the process working directory for the
-			// watcher.
+			// configuration file and its watcher.
 			if (configPath.Length == 0)
 			{
 				configPath = Environment.CurrentDirectory;
 			}
 
-			// log4net is reconfigured on every construction, before the logger is fetched.
-			Configure(CONFIGURATION_FILENAME);
+			// log4net is reconfigured from the application directory on every construction, before
+			// the logger is fetched.
+			Configure(Path.Combine(configPath, CONFIGURATION_FILENAME));
 			_log = LogManager.GetLogger(logName);
 			ConfigureFileWatcher(configPath, CONFIGURATION_FILENAME);
 		}
@@ -65,7 +66,7 @@ namespace CALBETEC.Mercury.Common
 				configPath = Environment.CurrentDirectory;
 			}
 
-			Configure(CONFIGURATION_FILENAME);
+			Configure(Path.Combine(configPath, CONFIGURATION_FILENAME));
 			_log = LogManager.GetLogger(logName);
 			ConfigureFileWatcher(configPath, CONFIGURATION_FILENAME);
 		}
@@ -117,9 +118,9 @@ namespace CALBETEC.Mercury.Common
 				// count, so the path chosen by the first one stays in effect.
 				if (_watcher == null)
 				{
-					// Plain concatenation, so configPath must end with a directory separator, e.g.
-					// "C:\App\" + "Mercury.xml".
-					_configurationFilename = configPath + configFile;
+					// Path.Combine adds the separator where configPath has none, e.g. for the
+					// working directory.
+					_configurationFilename = Path.Combine(configPath, configFile);
 
 					_watcher = new FileSystemWatcher();
 					_watcher.Path = configPath;
@@ -165,8 +166,10 @@ namespace CALBETEC.Mercury.Common
 
 			try
 			{
-				EventLog eventLog = new EventLog(logName, machineName, eventSourceName);
-				eventLog.WriteEntry(logEntry, EventLogEntryType.Error, 1);
+				using (EventLog eventLog = new EventLog(logName, machineName, eventSourceName))
+				{
+					eventLog.WriteEntry(logEntry, EventLogEntryType.Error, 1);
+				}
 			}
 			catch (Exception x)
 			{

@@ -21,10 +21,10 @@ namespace CALBETEC.Mercury.Common
             {
                 XmlDocument xmlDocument = new XmlDocument();
 
-                XmlElement errorElement = xmlDocument.CreateElement("error");
+                XmlElement errorElement = xmlDocument.CreateElement("error", "x-schema:errorschema");
 
-                // The xmlns attribute is created as a plain attribute so the record carries the
-                // error schema reference text as is.
+                // The element is in the error schema's namespace, so the xmlns attribute that
+                // declares it agrees with the element and the record serializes as is.
                 XmlAttribute attr = xmlDocument.CreateAttribute("xmlns");
                 attr.Value = "x-schema:errorschema";
                 errorElement.Attributes.Append(attr);
@@ -49,9 +49,9 @@ namespace CALBETEC.Mercury.Common
             }
             catch (Exception ex)
             {
-                // The fallback is built by string formatting, so the exception text is not
-                // escaped, and ERROR_CODE is always 999 whatever code was passed.
-                mercuryXML = String.Format("<error xmlns=\"x-schema:errorschema\" HRESULT=\"{0}\" MSG=\"{1}\" ERROR_CODE=\"{2}\"/>", E_FAIL, ex.Message, 999);
+                // The fallback is built by string formatting, so the caller's message is escaped
+                // here and the caller's code is kept.
+                mercuryXML = String.Format("<error xmlns=\"x-schema:errorschema\" HRESULT=\"{0}\" MSG=\"{1}\" ERROR_CODE=\"{2}\"/>", E_FAIL, System.Security.SecurityElement.Escape(errorMsg), errorCode);
             }
 
             return mercuryXML;

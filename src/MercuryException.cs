@@ -84,7 +84,14 @@ namespace CALBETEC.Mercury.Common
 
 		protected MercuryException( SerializationInfo info, StreamingContext context ) : base( info, context )
 		{
+            ErrorID = info.GetInt32("ErrorID");
 		}
+
+        public override void GetObjectData(SerializationInfo info, StreamingContext context)
+        {
+            base.GetObjectData(info, context);
+            info.AddValue("ErrorID", ErrorID);
+        }
 
         public static string GetErrorDescription(int errorID)
         {

@@ -24,9 +24,11 @@ namespace CALBETEC.Mercury.Common
 		private TRetVal m_returnValue;
 		/// <summary>
 		/// Starts as Success and is overwritten either by the worker when it finishes or by the
-		/// timer when the timeout is reached.
+		/// timer when the timeout is reached. A Timeout is final: the worker, finishing later, leaves
+		/// it. Both change it under m_resultLock.
 		/// </summary>
 		private WorkResult m_result = WorkResult.Success;
+		private readonly object m_resultLock = new object();
 		/// <summary>
 		/// The timeout is in seconds and is compared against the elapsed time counted from timer
 		/// ticks.
@@ -106,15 +108,26 @@ namespace CALBETEC.Mercury.Common
 				// EndInvoke rethrows any exception the work threw, which makes this catch the only
 				// path by which failures reach Error.
 				this.m_returnValue = (TRetVal)myDelegate.EndInvoke(result);
-				this.m_result = WorkResult.Success;
+				lock (this.m_resultLock)
+				{
+					// After a timeout the dialog has already closed, and the caller may have disposed
+					// it, so there is nothing left to close.
+					if (this.m_result == WorkResult.Timeout)
+						return;
+					this.m_result = WorkResult.Success;
+				}
 			}
 			catch(Exception exception)
 			{
-				this.m_result = WorkResult.Error;
+				lock (this.m_resultLock)
+				{
+					if (this.m_result == WorkResult.Timeout)
+						return;
+					this.m_result = WorkResult.Error;
+				}
 				this.m_error = exception;
 			}
-			// After a timeout the dialog has already closed and its window handle is gone, so there is
-			// nothing left to close.
+			// A dialog closed and disposed otherwise has no window handle left to close.
 			if (!this.IsHandleCreated)
 				return;
 			// Since we are currently on a background thread, we need to marshal the call to close the dialog box.
@@ -141,7 +154,8 @@ namespace CALBETEC.Mercury.Common
 				this.MyTimer.Stop();
 				// Only the dialog is closed; the background work keeps running because nothing
 				// here cancels it.
-				this.m_result = WorkResult.Timeout;
+				lock (this.m_resultLock)
+					this.m_result = WorkResult.Timeout;
 				this.Close();
 			}
 			// show the time that we have been waiting

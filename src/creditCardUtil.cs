@@ -51,6 +51,9 @@ namespace CALBETEC.Mercury.Common{
 		{
 			CreditCardType retVal = CreditCardType.Invalid;
 			int cardNumberLength = cardNumber.Length;
+			// no card number is shorter than the four digits read below
+			if (cardNumberLength < 4)
+				throw new Exception("Credit card number is invalid");
 
 			int num1stDigit = cardNumber[0]-48;
 		
@@ -108,7 +111,7 @@ namespace CALBETEC.Mercury.Common{
 			if (retVal == CreditCardType.Invalid)
 			{
 				// throw an exception if we do not have a valid card number
-				throw new Exception("Credit card number is invalid " + cardNumber);
+				throw new Exception("Credit card number is invalid " + XOutCardNumber(cardNumber));
 			}
 			return retVal;
 		}
@@ -148,7 +151,7 @@ namespace CALBETEC.Mercury.Common{
 			if (total%10 > 0)
 			{
 				// throw an exception if we do not have a valid card number
-				throw new Exception("Credit card number is invalid " + cardNumber);
+				throw new Exception("Credit card number is invalid " + XOutCardNumber(cardNumber));
 			}
 			return retVal;
 

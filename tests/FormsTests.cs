@@ -33,6 +33,7 @@ namespace CALBETEC.Mercury.Common.Tests
 
 			WorkingDialog<int> slow = WorkingDialog.Create<int>(() => { Thread.Sleep(2500); return 1; }, 1);
 			Assert.Equal(WorkResult.Timeout, slow.DoModal(null));
+			slow.Dispose();
 			Thread.Sleep(2500);
 		}
 

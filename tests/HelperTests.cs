@@ -20,6 +20,7 @@ namespace CALBETEC.Mercury.Common.Tests
 			Assert.Equal(5, BitWise.Set(1, 3));
 			Assert.Equal(5, BitWise.Unset(7, 2));
 			Assert.Equal(4, BitWise.Flip(5, 1));
+			Assert.Equal(1 << 30, BitWise.Unset((1 << 30) | (1 << 25), 26));
 		}
 
 		[Theory]
@@ -58,8 +59,8 @@ namespace CALBETEC.Mercury.Common.Tests
 			Assert.Equal(CreditCardType.MasterCard, CreditCardUtil.GetCardTypeFromNumber("5500000000000004"));
 			Assert.Equal(CreditCardType.Amex, CreditCardUtil.GetCardTypeFromNumber("378282246310005"));
 			Assert.Equal(CreditCardType.Visa, CreditCardUtil.Mod10Check("4111111111111111"));
-			Assert.Throws<Exception>(() => CreditCardUtil.Mod10Check("4111111111111112"));
-			Assert.Throws<Exception>(() => CreditCardUtil.GetCardTypeFromNumber("9111111111111111"));
+			Assert.DoesNotContain("4111111111111112", Assert.Throws<Exception>(() => CreditCardUtil.Mod10Check("4111111111111112")).Message);
+			Assert.DoesNotContain("9111111111111111", Assert.Throws<Exception>(() => CreditCardUtil.GetCardTypeFromNumber("9111111111111111")).Message);
 			Assert.Equal("XXXXXXXXXXXX1111", CreditCardUtil.XOutCardNumber("4111111111111111"));
 		}
 
@@ -89,8 +90,9 @@ namespace CALBETEC.Mercury.Common.Tests
 		}
 
 		[Fact]
-		public void CryptoHashesEachType()
+		public void CryptoHashesEachTypeAndSaltsWithAtLeast16Bytes()
 		{
+			Assert.True(CryptoTools.GenerateRandomSalt().Length >= 16);
 			foreach (HashType type in Enum.GetValues(typeof(HashType)))
 			{
 				byte[] hash = CryptoHash.ComputeHash(type, "roses");
@@ -131,6 +133,7 @@ namespace CALBETEC.Mercury.Common.Tests
 		[InlineData(RoundingType.Up, 2.341, 2.35)]
 		[InlineData(RoundingType.Up, -2.341, -2.35)]
 		[InlineData(RoundingType.Truncate, 2.344, 2.34)]
+		[InlineData(RoundingType.Truncate, 2.347, 2.34)]
 		public void RoundFollowsEachRoundingType(RoundingType type, double amount, double expected)
 		{
 			Assert.Equal((decimal)expected, CALBETECMath.Round(type, (decimal)amount));

@@ -180,6 +180,8 @@ namespace CALBETEC.Mercury.Common.Tests
 			Assert.Equal("Bad <order> \"7\" & more", doc.DocumentElement.GetAttribute("MSG"));
 			Assert.Equal("42", doc.DocumentElement.GetAttribute("ERROR_CODE"));
 			Assert.Equal("1", doc.DocumentElement.GetAttribute("HRESULT"));
+			// A lone surrogate cannot be written as XML, so the fallback keeps the message and code.
+			Assert.Contains("MSG=\"Bad &lt;order&gt; \uD800\" ERROR_CODE=\"42\"", MercuryErrorXML.FormatMercuryXMLError("Bad <order> \uD800", 42), StringComparison.Ordinal);
 		}
 
 		[Fact]
