@@ -429,6 +429,7 @@ namespace CALBETEC.Mercury.Common
 				_stateName = (string)result.Tables[0].Rows[0]["STATE_NAME"];
 				_countryName = (string)result.Tables[0].Rows[0]["COUNTRY_NAME"];
 				_firmName = (string)result.Tables[0].Rows[0]["FIRM_NAME"];
+				_description = (string)result.Tables[0].Rows[0]["DESCRIPTION"];
 			} //eof try
 			catch (MercuryException mex)
 			{
@@ -481,6 +482,7 @@ namespace CALBETEC.Mercury.Common
 					_stateName = (string)dsResults.Tables[0].Rows[0]["STATE_NAME"];
 					_countryName = (string)dsResults.Tables[0].Rows[0]["COUNTRY_NAME"];
 					_firmName = (string)dsResults.Tables[0].Rows[0]["FIRM_NAME"];
+					_description = (string)dsResults.Tables[0].Rows[0]["DESCRIPTION"];
 				}
 			} //eof try
 			catch (MercuryException mex)
@@ -519,6 +521,7 @@ namespace CALBETEC.Mercury.Common
 			_stateName = "";
 			_countryName = "US";
 			_firmName = "";
+			_description = "";
 		}//eof
 
 		/// <summary>
@@ -614,9 +617,9 @@ namespace CALBETEC.Mercury.Common
 						statePosition = newString.LastIndexOf(" ");
 						Console.WriteLine(newString.Length);
 						// Without a comma the state must be exactly the last two characters after
-						// a space. "Dallas TX" gives "TX" and "Dallas"; any other shape clears
-						// both.
-						if (statePosition + 2 == newString.Length-1) {
+						// a space. "Dallas TX" gives "TX" and "Dallas"; any other shape, such as a
+						// state with no city before it, clears both.
+						if (statePosition >= 0 && statePosition + 2 == newString.Length-1) {
 							newStateName = newString.Substring(statePosition + 1, 2).Trim();
 							newCityName = newString.Substring(0, statePosition).Trim();
 						} else {

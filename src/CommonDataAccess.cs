@@ -282,8 +282,8 @@ namespace CALBETEC.Mercury.Common {
 
                 IDbDataParameter[] parameters;
 
-                // An empty array commits an empty transaction, and a null array throws and is
-                // swallowed; either way the ID is returned.
+                // An empty array commits an empty transaction and returns the ID; a null array
+                // throws like any other failure below.
                 foreach (int value in values)
                 {
                     parameters = new IDbDataParameter[]{
@@ -302,16 +302,17 @@ namespace CALBETEC.Mercury.Common {
             }
             catch (MercuryException me)
             {
-                // Errors are logged and swallowed; the caller still gets a batch ID, even though
-                // the rolled-back rows were never saved.
+                // Errors are logged and passed on after the rollback, so the caller gets no batch
+                // ID for rows that were never saved.
                 dataTransaction.Rollback();
                 Log.Write(LogLevel.Error, string.Format("Error executing storedprocedure {0}.", procName), me);
+                throw;
             }
             catch (Exception ex)
             {
                 dataTransaction.Rollback();
                 Log.Write(LogLevel.Error, string.Format("Error executing storedprocedure {0}.", procName), ex);
-
+                throw new MercuryException(MercuryErrorCode.DatabaseError, ex);
             }
 
             Log.Write(LogLevel.Verbose, "End SaveBatch.");

@@ -17,8 +17,8 @@ namespace CALBETEC.Mercury.Common
 		/// </summary>
 		private bool _deleteFromDisk = false;
 		/// <summary>
-		/// Filled by BeforeUpdate and read by AfterUpdate. It is replaced only when _deleteFromDisk
-		/// is set, so a later Save without disk deletion still sees the previous list.
+		/// Filled by BeforeUpdate and read by AfterUpdate. It is replaced on every update, and left
+		/// empty when _deleteFromDisk is not set, so a later Save never deletes an earlier list.
 		/// </summary>
 		private ArrayList _filesToDelete = new ArrayList();
 		
@@ -488,6 +488,7 @@ namespace CALBETEC.Mercury.Common
 		{
 			try
 			{
+				_filesToDelete = new ArrayList();
 				if (_deleteFromDisk)
 				{
 
@@ -496,7 +497,6 @@ namespace CALBETEC.Mercury.Common
 					// original values are still present in the table.
 					FileIndexDataset.FILE_INDEXRow [] deletedFiles = (FileIndexDataset.FILE_INDEXRow []) indexDataSet.FILE_INDEX.Select(null, null, DataViewRowState.Deleted);
 
-					_filesToDelete = new ArrayList();
 					foreach (FileIndexDataset.FILE_INDEXRow deleteFile in deletedFiles)
 					{
 						_filesToDelete.Add(deleteFile[indexDataSet.FILE_INDEX.PHYSICAL_FILE_NAMEColumn, DataRowVersion.Original].ToString());

@@ -103,6 +103,7 @@ namespace CALBETEC.Mercury.Common
 					{
 						installationType	= InstallationType.Server;
 					}
+					key.Close();
 				}
 			}
 			catch (Exception)
@@ -336,6 +337,9 @@ namespace CALBETEC.Mercury.Common
 
 			foreach(DataRow configurationRow in xmlSettings.Tables[LocalConfiguration.TABLE_INDEX_SECTION].Rows)
 			{
+				// Rows a multi-valued set has deleted, not yet saved, hold no current values.
+				if(configurationRow.RowState == DataRowState.Deleted)
+					continue;
 				if(string.Compare(settingName, (string)configurationRow[LocalConfiguration.COLUMN_SETTING_NAME], true) == 0)
 				{
                     returnValue     = (string)configurationRow[LocalConfiguration.COLUMN_SETTING_VALUE];
@@ -402,6 +406,9 @@ namespace CALBETEC.Mercury.Common
 
 			foreach(DataRow configurationRow in xmlSettings.Tables[LocalConfiguration.TABLE_INDEX_SECTION].Rows)
 			{
+				// Rows a multi-valued set has deleted, not yet saved, hold no current values.
+				if(configurationRow.RowState == DataRowState.Deleted)
+					continue;
 				if(string.Compare(settingName, (string)configurationRow[LocalConfiguration.COLUMN_SETTING_NAME], true) == 0)
 				{
 					if(string.Compare((string)configurationRow[LocalConfiguration.COLUMN_SETTING_VALUE], settingValue, false) == 0)

@@ -190,15 +190,13 @@ namespace CALBETEC.Mercury.Common {
 
 					Log.Write(LogLevel.Debug, "Data is valid, determining if transactions should be used...");
 					// More than one pending added, modified or deleted row in the main table means
-					// several round trips, so transactions are forced on. The flag is a field, not
-					// a local, so once set it stays true for every later Save on this instance. If
-					// GetChanges returns null here, GetMainDataTable throws and Save reports a
-					// database error.
+					// several round trips, so transactions are forced on for this Save only; the
+					// AlwaysUseTransactions setting stays as configured. If GetChanges returns null
+					// here, GetMainDataTable throws and Save reports a database error.
+					bool useTransactions = _alwaysUseTransactions;
 					if(GetMainDataTable(dataSet.GetChanges(DataRowState.Added | DataRowState.Deleted | DataRowState.Modified)).Rows.Count > 1) 
 					{
-						// Not reset when the count is one or zero; call AlwaysUseTransactions =
-						// false to undo it.
-						_alwaysUseTransactions = true;
+						useTransactions = true;
 					}
 			  
 					// If transactions are to be used, but one has not been supplied, then
@@ -209,7 +207,7 @@ namespace CALBETEC.Mercury.Common {
 					// here; the caller owns its outcome.
 					if(!wasMercuryDataTransactionProvided) 
 					{
-						if(_alwaysUseTransactions) 
+						if(useTransactions) 
 						{
 							Log.Write(LogLevel.Verbose, "No external transaction was provided and useTransactions is true, creating one...");
 							mercuryDataTransaction = new MercuryDataTransaction(_database);

@@ -19,13 +19,13 @@ namespace CALBETEC.Mercury.Common
 		[DllImport("kernel32")]
 		private static extern int  WritePrivateProfileSection (string lpAppName, string lpString, string lpFileName);
 
-		[DllImport("kernel32")]
+		[DllImport("kernel32", SetLastError = true)]
 		private static extern int WritePrivateProfileString (string lpAppName, string lpKeyName, string lpString, string lpFileName);
 
 		[DllImport("kernel32")]
 		private static extern int  GetPrivateProfileSection(string lpAppName, System.Text.StringBuilder lpReturnedString, long nSize, string lpFileName);
 
-		[DllImport("kernel32")]
+		[DllImport("kernel32", SetLastError = true)]
 		private static extern int  GetPrivateProfileString (string lpAppName, string lpKeyName, string lpDefault, System.Text.StringBuilder lpReturnedString, int nSize, string lpFileName);
 		
 		[DllImport("kernel32")]
@@ -86,7 +86,8 @@ namespace CALBETEC.Mercury.Common
 
 			x = GetPrivateProfileString (psSection,psKey,defaultValue,sSection,sSection.Capacity,m_FileNamePath);
 
-			if(x == 0)
+			// An empty value also reads as 0 characters; only a reported error is a failure.
+			if(x == 0 && Marshal.GetLastWin32Error() != 0)
 			{
 				GetTheLastError();
 				bResults = false;
@@ -121,8 +122,8 @@ namespace CALBETEC.Mercury.Common
 		{
 			System.Text.StringBuilder sError = new System.Text.StringBuilder(256);
 
-			//Set the error information for this object.
-			m_LastErrorNumber = GetLastError();
+			//Set the error information for this object, as the runtime saved it right after the call.
+			m_LastErrorNumber = Marshal.GetLastWin32Error();
 			if (m_LastErrorNumber!= 0)
 			{
 				FormatMessage(FORMAT_PARAM, 0, m_LastErrorNumber, 0, sError, sError.Capacity, 0);

@@ -324,10 +324,11 @@ namespace CALBETEC.Mercury.Common
                         _indvOrgID = (int)dataResults.Tables[0].Rows[0]["INDV_ORG_ID"];
                         _indvOrgTypeCd = (string)dataResults.Tables[0].Rows[0]["INDV_ORG_TYP_CD"];
                         _phoneNumber = (string)dataResults.Tables[0].Rows[0]["PHONE_NBR"];
-                        // Converted rather than cast, so any numeric column type is accepted. No
-                        // value passes through FormatPhoneNumber here, and Description is never
-                        // loaded, so it keeps its previous value.
+                        // Converted rather than cast, so any numeric column type is accepted, and a
+                        // null description reads as empty. No value passes through
+                        // FormatPhoneNumber here.
                         _primaryInd = Convert.ToInt16(dataResults.Tables[0].Rows[0]["PRIMARY_IND"]);
+                        _description = Convert.ToString(dataResults.Tables[0].Rows[0]["DESCRIPTION"]);
                     }
                 }
                 catch ( Exception e )
@@ -356,7 +357,7 @@ namespace CALBETEC.Mercury.Common
             _phoneType = missingValue;
             _indvOrgID = missingValue;
             _indvOrgTypeCd = "";
-            // Description is not reset here, so it survives a Clear.
+            _description = "";
             _primaryInd = 0;
             _phoneNumber = "";
         }

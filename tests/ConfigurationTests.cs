@@ -115,6 +115,7 @@ namespace CALBETEC.Mercury.Common.Tests
 
 			reloaded.Set("Printer", "Back office");
 			reloaded.SetAll("Zones", new StringCollection { "East" });
+			Assert.Equal("none", reloaded.Get("Tray", "none"));
 			reloaded.Save();
 			ShopXmlConfiguration third = new ShopXmlConfiguration();
 			Assert.Equal("Back office", third.Get("Printer", "none"));
@@ -128,8 +129,9 @@ namespace CALBETEC.Mercury.Common.Tests
 		[Fact]
 		public void StaticSettingsAndPaths()
 		{
-			File.WriteAllText(TestFiles.AppPath + "client.ini", "[Printing]\nPrinter=Front\n");
+			File.WriteAllText(TestFiles.AppPath + "client.ini", "[Printing]\nPrinter=Front\nHeader=\n");
 			Assert.Equal("Front", LocalConfiguration.GetMercurySetting(MercurySettingType.Client, "Printing", "Printer", "fallback"));
+			Assert.Equal("", LocalConfiguration.GetMercurySetting(MercurySettingType.Client, "Printing", "Header", ""));
 			Assert.Equal("fallback", LocalConfiguration.GetMercurySetting(MercurySettingType.Client, "Printing", "Tray", "fallback"));
 			Assert.Throws<ArgumentException>(() => LocalConfiguration.GetMercurySetting(MercurySettingType.Client, "", "Printer", "x"));
 			Assert.Equal(Environment.CurrentDirectory + Path.DirectorySeparatorChar, LocalConfiguration.GetMercuryApplicationPath());

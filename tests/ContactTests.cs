@@ -26,6 +26,7 @@ namespace CALBETEC.Mercury.Common.Tests
 			address.CityName = "Springfield";
 			address.StateProvinceName = "IL";
 			address.PostalCode = "62704";
+			address.Description = "Side door";
 			int id = address.Save();
 			Assert.True(id > 0);
 
@@ -39,11 +40,13 @@ namespace CALBETEC.Mercury.Common.Tests
 			Assert.Equal("14 Rose Lane", home.StreetAddress);
 			Assert.Equal("62704", home.PostalCode);
 			Assert.Equal((short)1, home.PrimaryInd);
+			Assert.Equal("Side door", home.Description);
 
 			Address primary = new Address();
 			primary.Fill("U", owner);
 			Assert.Equal(id, primary.ID);
 			Assert.Equal("Springfield", primary.CityName);
+			Assert.Equal("Side door", primary.Description);
 
 			Assert.Throws<MercuryException>(() => new Address().Fill((int)Address.ProtectedAddressTyps.Work, "U", owner));
 		}
@@ -76,6 +79,7 @@ namespace CALBETEC.Mercury.Common.Tests
 			phone.IndvOrgType = "U";
 			phone.PrimaryIndicator = 1;
 			phone.PhoneNumber = "3125551234";
+			phone.Description = "Shop line";
 			Assert.Equal("(312)555-1234", phone.PhoneNumber);
 			int id = phone.Save();
 			Assert.True(id > 0);
@@ -85,6 +89,7 @@ namespace CALBETEC.Mercury.Common.Tests
 			Assert.Equal(id, loaded.ID);
 			Assert.Equal("(312)555-1234", loaded.PhoneNumber);
 			Assert.Equal(1, loaded.PrimaryIndicator);
+			Assert.Equal("Shop line", loaded.Description);
 
 			Assert.True(loaded.Delete());
 			Assert.False(loaded.Delete());

@@ -141,6 +141,11 @@ namespace CALBETEC.Mercury.Common.Tests
 			Assert.True(index.DeleteByGroupID(second.FILE_GROUP_ID, true));
 			Assert.Empty(index.LoadByGroupID(second.FILE_GROUP_ID, false).FILE_INDEX.Rows);
 			Assert.False(File.Exists(Path.Combine(folder, "route.pdf")));
+
+			FileIndexDataset again = index.Create();
+			AddFile(again, folder, "route.pdf", 1, "%PDF again");
+			Assert.True(index.Save(again));
+			Assert.Equal("%PDF again", File.ReadAllText(Path.Combine(folder, "route.pdf")));
 		}
 
 		[Fact]

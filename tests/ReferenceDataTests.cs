@@ -184,6 +184,7 @@ namespace CALBETEC.Mercury.Common.Tests
 			Assert.Equal(batchID, _da.AddBatchGroup(batchID, new[] { 14 }));
 			Assert.Equal(4, Convert.ToInt32(DataAccess.ExecuteScalar(Database.Store, CommandType.Text,
 				"SELECT COUNT(*) FROM BATCH_GROUP WHERE BATCH_ID = @id", DataAccess.CreateParameter(Database.Store, "@id", batchID))));
+			Assert.Throws<MercuryException>(() => _da.AddBatchGroup(batchID, null));
 		}
 	}
 

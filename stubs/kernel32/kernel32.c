@@ -4,7 +4,8 @@
  * GetPrivateProfileString, GetLastError and FormatMessage. Built as libkernel32.so, which Mono
  * finds beside the library. It reads and writes real INI files: [section] lines followed by
  * key=value lines; section and key names compare without case. Backslashes in file names are
- * taken as directory separators.
+ * taken as directory separators. Each call also leaves its error in errno, where Mono reads the
+ * last error of a DllImport declared with SetLastError = true.
  */
 #include <ctype.h>
 #include <errno.h>
@@ -114,7 +115,7 @@ int GetPrivateProfileString(const char *app, const char *key, const char *def, c
 		buffer[n] = '\0';
 	}
 	free(text);
-	last_error = 0;
+	errno = last_error = 0;
 	return n;
 }
 
@@ -125,6 +126,7 @@ int WritePrivateProfileString(const char *app, const char *key, const char *valu
 	if (!text) {
 		last_error = errno;
 		free(path);
+		errno = last_error;
 		return 0;
 	}
 	size_t capacity = strlen(text) + strlen(app) + (key ? strlen(key) : 0) + (value ? strlen(value) : 0) + 16;
@@ -167,6 +169,7 @@ int WritePrivateProfileString(const char *app, const char *key, const char *valu
 	free(out);
 	free(text);
 	free(path);
+	errno = last_error;
 	return ok;
 }
 
