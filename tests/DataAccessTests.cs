@@ -45,6 +45,26 @@ namespace CALBETEC.Mercury.Common.Tests
 			Assert.Equal("roses", byDatabase.Tables[0].Rows[0]["NOTE"]);
 			Assert.Equal(2, NoteCount());
 			Assert.Throws<SqlException>(() => DataAccess.ExecuteNonQuery(Database.Store, CommandType.Text, "INSERT INTO NO_SUCH_TABLE VALUES (1)"));
+
+			using (IDbCommand command = DataAccess.CreateCommand(Database.Store))
+			{
+				command.CommandText = "SELECT COUNT(*) FROM TEST_NOTE";
+				command.Connection.Open();
+				Assert.Equal(2, Convert.ToInt32(command.ExecuteScalar()));
+				command.Connection.Close();
+			}
+		}
+
+		[Fact]
+		public void TimeoutOverloadTimesOnlyItsOwnCall()
+		{
+			int shared = DataAccess.CreateCommand(Database.Store).CommandTimeout;
+			System.Threading.Thread slow = new System.Threading.Thread(() =>
+				DataAccess.ExecuteNonQuery(Database.Store, CommandType.Text, "SELECT pg_sleep(2)", shared + 7));
+			slow.Start();
+			System.Threading.Thread.Sleep(500);
+			Assert.Equal(shared, DataAccess.CreateCommand(Database.Store).CommandTimeout);
+			slow.Join();
 		}
 
 		[Fact]

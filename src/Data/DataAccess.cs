@@ -59,10 +59,16 @@ namespace CALBETEC.Mercury.Common.Data
 		#endregion
 
 		/// <summary>
-		/// Applied to every command built by CreateCommand. The timeout overloads change it briefly
-		/// and then restore it.
+		/// Applied to every command built by CreateCommand, unless a timeout overload has set
+		/// _callTimeout for its own call.
 		/// </summary>
 		private static int _commandTimeout;
+		/// <summary>
+		/// The timeout of a timeout overload's call, kept per thread, so commands that other threads
+		/// create meanwhile keep _commandTimeout.
+		/// </summary>
+		[ThreadStatic]
+		private static int? _callTimeout;
 
 		/// <summary>
 		/// Starts from the default so the field holds a valid value even if reading configuration
@@ -146,18 +152,17 @@ namespace CALBETEC.Mercury.Common.Data
 		/// <returns>The number of rows affected.</returns>
 		public static int ExecuteNonQuery(Database database, CommandType commandType, string commandText, int timeOut)
 		{
-			// Swaps the shared static timeout for this call only. The finally block restores the
-			// previous value even when execution throws. Because the field is static, the override
-			// affects any command created while it is set.
-			int old = _commandTimeout;
-			_commandTimeout = timeOut;
+			// Sets the timeout for this call only, on this thread. The finally block restores the
+			// previous value even when execution throws.
+			int? old = _callTimeout;
+			_callTimeout = timeOut;
 			try
 			{
 				return ExecuteNonQuery(database, commandType, commandText, (IDbDataParameter[])null);
 			}
 			finally
 			{
-				_commandTimeout = old;
+				_callTimeout = old;
 			}
 		}
 
@@ -203,16 +208,16 @@ namespace CALBETEC.Mercury.Common.Data
 		/// <returns>The number of rows affected.</returns>
 		public static int ExecuteNonQuery(IDbConnection connection, CommandType commandType, string commandText, int timeOut)
 		{
-			// Same temporary timeout swap as the database overload, restored in finally.
-			int old = _commandTimeout;
-			_commandTimeout = timeOut;
+			// Same per-thread timeout for this call as the database overload, restored in finally.
+			int? old = _callTimeout;
+			_callTimeout = timeOut;
 			try
 			{
 				return ExecuteNonQuery(connection, commandType, commandText, (IDbDataParameter[])null);
 			}
 			finally
 			{
-				_commandTimeout = old;
+				_callTimeout = old;
 			}
 		}
 
@@ -236,15 +241,20 @@ namespace CALBETEC.Mercury.Common.Data
 			// Sets mustCloseConnection to true only if the connection had to be opened here.
 			PrepareCommand(command, connection, (IDbTransaction)null, commandType, commandText, commandParameters, out mustCloseConnection);
 
-			// execute against the database.
-			int ret = command.ExecuteNonQuery();
+			int ret;
+			try
+			{
+				// execute against the database.
+				ret = command.ExecuteNonQuery();
 
-			// cleanup the parameters for the next use of the command.
-			command.Parameters.Clear();
-
-			// This close is skipped if ExecuteNonQuery throws, so a connection opened here is then
-			// left open.
-			if(mustCloseConnection) connection.Close();
+				// cleanup the parameters for the next use of the command.
+				command.Parameters.Clear();
+			}
+			finally
+			{
+				// A connection opened here is closed again, also when ExecuteNonQuery throws.
+				if(mustCloseConnection) connection.Close();
+			}
 
 			return ret;
 		}
@@ -381,16 +391,21 @@ namespace CALBETEC.Mercury.Common.Data
 			// A fresh DataSet gets one table per result set, named Table, Table1, Table2 and so on
 			// by the adapter's defaults.
 			DataSet ds = new DataSet();
-			adapter.Fill(ds);
+			try
+			{
+				adapter.Fill(ds);
 
-			//Cleanup the parameter for the next use of the command.
-			command.Parameters.Clear();
+				//Cleanup the parameter for the next use of the command.
+				command.Parameters.Clear();
+			}
+			finally
+			{
+				// Cleanup the temporaer connection, also when the fill throws.
+				if(mustCloseConnection) connection.Close();
 
-			// Cleanup the temporaer connection.
-			if(mustCloseConnection) connection.Close();
-
-			// Cleanup the data adapter.
-			if(adapter is IDisposable) ((IDisposable)adapter).Dispose();
+				// Cleanup the data adapter.
+				if(adapter is IDisposable) ((IDisposable)adapter).Dispose();
+			}
 
 			return ds;
 		}
@@ -433,16 +448,21 @@ namespace CALBETEC.Mercury.Common.Data
 			}
 			// Existing tables and their schema receive the rows. Rows already present are kept, so
 			// the fill adds to them.
-			adapter.Fill(datasetInstance);
+			try
+			{
+				adapter.Fill(datasetInstance);
 			
-			//Cleanup the parameter for the next use of the command.
-			command.Parameters.Clear();
+				//Cleanup the parameter for the next use of the command.
+				command.Parameters.Clear();
+			}
+			finally
+			{
+				// Cleanup the temporaer connection, also when the fill throws.
+				if(mustCloseConnection) connection.Close();
 
-			// Cleanup the temporaer connection.
-			if(mustCloseConnection) connection.Close();
-
-			// Cleanup the data adapter.
-			if(adapter is IDisposable) ((IDisposable)adapter).Dispose();
+				// Cleanup the data adapter.
+				if(adapter is IDisposable) ((IDisposable)adapter).Dispose();
+			}
 			
 			return datasetInstance;
 		}
@@ -603,7 +623,17 @@ namespace CALBETEC.Mercury.Common.Data
 			PrepareCommand(command, connection, (IDbTransaction)null, commandType, commandText, commandParameters, out mustCloseConnection);
 
 			// execute query and get the returned result.
-			object retVal = command.ExecuteScalar();
+			object retVal;
+			try
+			{
+				retVal = command.ExecuteScalar();
+			}
+			catch
+			{
+				// A connection opened here is closed again when the query throws.
+				if(mustCloseConnection) connection.Close();
+				throw;
+			}
 
             // If return value is null, check the command parameters for a return value
             // Executing a proc that returns using SQL SERVER type params is returning null in the
@@ -814,11 +844,11 @@ namespace CALBETEC.Mercury.Common.Data
 		/// <returns>Command object.</returns>
 		public static IDbCommand CreateCommand(Database database)
 		{
-			SqlCommand retCommand = new SqlCommand(LoadConnectionString(database));
+			SqlCommand retCommand = new SqlCommand(null, (SqlConnection)CreateConnection(database));
 			// A constructor never returns null, so this check is always true and the timeout is
 			// always applied.
 			if(retCommand != null)
-				retCommand.CommandTimeout = _commandTimeout;
+				retCommand.CommandTimeout = _callTimeout ?? _commandTimeout;
 			return retCommand;
 		}
 		#endregion
@@ -997,8 +1027,8 @@ namespace CALBETEC.Mercury.Common.Data
 		#region Private Helper Methods
 		/// <summary>
 		/// A non-null transaction takes precedence, and the connection argument is then ignored.
-		/// The command is built for the provider of whichever connection applies, with the current
-		/// shared timeout.
+		/// The command is built for the provider of whichever connection applies, with the timeout
+		/// of this call.
 		/// </summary>
 		private static IDbCommand CreateCommand(string cmdText, IDbConnection connection, MercuryDataTransaction mercTransaction)
 		{
@@ -1011,21 +1041,21 @@ namespace CALBETEC.Mercury.Common.Data
 				{
 					SqlCommand retCommand = new SqlCommand(cmdText, (SqlConnection)connection);
 					if(retCommand != null)
-						retCommand.CommandTimeout = _commandTimeout;
+						retCommand.CommandTimeout = _callTimeout ?? _commandTimeout;
 					return retCommand;
 				}
 				else if(connection is System.Data.OleDb.OleDbConnection)
 				{
 					OleDbCommand retCommand = new OleDbCommand(cmdText, (OleDbConnection)connection);
 					if(retCommand != null)
-						retCommand.CommandTimeout = _commandTimeout;
+						retCommand.CommandTimeout = _callTimeout ?? _commandTimeout;
 					return retCommand;
 				}
 				else if(connection is System.Data.Odbc.OdbcConnection)
 				{
 					OdbcCommand retCommand = new OdbcCommand(cmdText, (OdbcConnection)connection);
 					if(retCommand != null)
-						retCommand.CommandTimeout = _commandTimeout;
+						retCommand.CommandTimeout = _callTimeout ?? _commandTimeout;
 					return retCommand;
 				}
 			}
@@ -1039,21 +1069,21 @@ namespace CALBETEC.Mercury.Common.Data
 				{
 					SqlCommand retCommand = new SqlCommand(cmdText, (SqlConnection)mercTransaction.Transaction.Connection, (SqlTransaction)mercTransaction.Transaction);
 					if(retCommand != null)
-						retCommand.CommandTimeout = _commandTimeout;
+						retCommand.CommandTimeout = _callTimeout ?? _commandTimeout;
 					return retCommand;
 				}
 				else if(mercTransaction.Transaction.Connection is System.Data.OleDb.OleDbConnection)
 				{
 					OleDbCommand retCommand = new OleDbCommand(cmdText, (OleDbConnection)mercTransaction.Transaction.Connection, (OleDbTransaction)mercTransaction.Transaction);
 					if(retCommand != null)
-						retCommand.CommandTimeout = _commandTimeout;
+						retCommand.CommandTimeout = _callTimeout ?? _commandTimeout;
 					return retCommand;
 				}
 				else if(mercTransaction.Transaction.Connection is System.Data.Odbc.OdbcConnection)
 				{
 					OdbcCommand retCommand = new OdbcCommand(cmdText, (OdbcConnection)mercTransaction.Transaction.Connection, (OdbcTransaction)mercTransaction.Transaction);
 					if(retCommand != null)
-						retCommand.CommandTimeout = _commandTimeout;
+						retCommand.CommandTimeout = _callTimeout ?? _commandTimeout;
 					return retCommand;
 				}
 			}

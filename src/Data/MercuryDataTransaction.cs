@@ -48,7 +48,8 @@ namespace CALBETEC.Mercury.Common.Data
             catch (Exception x)
             {
                 _transactionState = TransactionState.None;
-                if (_conn.State != ConnectionState.Closed)
+                // No connection is there to close when creating it threw.
+                if (_conn != null && _conn.State != ConnectionState.Closed)
                 {
                     _conn.Close();
                 }
