@@ -11,7 +11,8 @@ using Xunit;
 
 namespace CALBETEC.Mercury.Common.Tests
 {
-	/// <summary>A server-side handler as a caller writes one: reads messages until the peer closes.</summary>
+	/// <summary>A server-side handler as a caller writes one: reads messages, waiting again after a
+	/// receive timeout, until the peer closes.</summary>
 	public class RecordingSocket : MercurySocketBase
 	{
 		public static BlockingCollection<string> Received = new BlockingCollection<string>();
@@ -20,8 +21,8 @@ namespace CALBETEC.Mercury.Common.Tests
 		{
 			byte[] data = null;
 			int count;
-			while ((count = ReceiveData(ref data, 5000)) > 0)
-				Received.Add(Encoding.ASCII.GetString(data));
+			while ((count = ReceiveData(ref data, 200)) > 0 || count == ST_SOCKET_TIMEOUT)
+				if (count > 0) Received.Add(Encoding.ASCII.GetString(data));
 			Received.Add(count == 0 ? "<closed>" : "<" + count + ">");
 		}
 	}
@@ -97,6 +98,19 @@ namespace CALBETEC.Mercury.Common.Tests
 			client.Send(split.Skip(8).ToArray());
 			Assert.Equal("split message", Next());
 
+			// A message that a receive timeout cuts carries on when its rest arrives.
+			byte[] resumed = Framed("resumed");
+			client.Send(resumed.Take(6).ToArray());
+			Thread.Sleep(500);
+			client.Send(resumed.Skip(6).ToArray());
+			Assert.Equal("resumed", Next());
+
+			// Fewer bytes than a length prefix come back as they are.
+			client.Send(Encoding.ASCII.GetBytes("ab"));
+			Assert.Equal("ab", Next());
+
+			// Closing in the middle of a message ends the receive.
+			client.Send(Framed("cut off").Take(6).ToArray());
 			client.Shutdown();
 			Assert.False(client.IsConnected());
 			Assert.Equal("<closed>", Next());

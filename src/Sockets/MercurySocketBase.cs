@@ -258,6 +258,8 @@ namespace CALBETEC.Mercury.Common.Sockets
                 if (_receiveBuffer != null && _receiveBuffer.Length > 0)
                 {
                     nCount = _receiveBuffer.Length;
+                    // A message kept back by a timeout can be longer than the default buffer.
+                    buf = new byte[Math.Max(buf.Length, nCount)];
                     Buffer.BlockCopy(_receiveBuffer, 0, buf, 0, _receiveBuffer.Length);
                     _receiveBuffer = null;
                 }
@@ -350,7 +352,17 @@ namespace CALBETEC.Mercury.Common.Sockets
                             
                             if (nCount == ST_SOCKET_TIMEOUT)
                             {
+                                // Keep what has arrived, with its length, so the next call carries
+                                // on with this message instead of reading its rest as a new one.
+                                _receiveBuffer = MergeTwoByteArrays(BitConverter.GetBytes(msgLen), received.ToArray());
                                 return nCount;
+                            }
+
+                            // The peer closed the connection before the whole message arrived.
+                            if (nCount == 0)
+                            {
+                                this.Log.Write(LogLevel.Verbose, "Received 0 bytes, connected socket has been shut down.");
+                                return 0;
                             }
 
                             received.Write(buf, 0, nCount);
@@ -365,8 +377,8 @@ namespace CALBETEC.Mercury.Common.Sockets
                     this.Log.Write(LogLevel.Verbose, "Data does not appear to be in proper mercury data format; no " +
                             "size number with a space seperator was found at the beginning of the " +
                             "transmission to indicate the leading transmission size.", buf, true);
-                    data = new byte[buf.Length];
-                    Buffer.BlockCopy(buf, 0, data, 0, buf.Length);
+                    data = new byte[nCount];
+                    Buffer.BlockCopy(buf, 0, data, 0, nCount);
                 }
                 this.Log.Write(LogLevel.Verbose, "ReceiveData completed.", data, true);
                 return data.Length;

@@ -63,6 +63,8 @@ namespace CALBETEC.Mercury.Common.Sockets
 				// namespace or assembly looks for its own CommonStrings table.
 				this._resourceMgr = new System.Resources.ResourceManager(this.GetType().Namespace + ".CommonStrings", 
 															  this.GetType().Assembly); 
+				// The manager itself loads nothing yet; this throws when the table is missing.
+				this._resourceMgr.GetResourceSet(System.Globalization.CultureInfo.InvariantCulture, true, true);
 				this._isResourcesAvailable = true;
 			}
 			catch(System.Exception rex)
@@ -243,8 +245,13 @@ namespace CALBETEC.Mercury.Common.Sockets
 			catch(Exception m)
 			{
 				// Any socket error ends the accept loop; it is logged and the thread exits without
-				// rethrowing, so no further connections are accepted.
+				// rethrowing, so no further connections are accepted, and the port is released.
 				Log.Write( LogLevel.Error, "An exception occurred while listening for connections.  Listening thread is exiting without raising an exception.", m);
+				try
+				{
+					_serverSocket.Close();
+				}
+				catch{}
 			}
 		}
 
@@ -255,9 +262,10 @@ namespace CALBETEC.Mercury.Common.Sockets
 		/// <returns></returns>
 		private bool TempConnect()
 		{
+			Socket s = null;
 			try
 			{
-				Socket s = new Socket(System.Net.Sockets.AddressFamily.InterNetwork, 
+				s = new Socket(System.Net.Sockets.AddressFamily.InterNetwork, 
 					System.Net.Sockets.SocketType.Stream, 
 					System.Net.Sockets.ProtocolType.Tcp);
 				// Connects over IPv4 loopback, which reaches the listener because it is bound to
@@ -265,7 +273,11 @@ namespace CALBETEC.Mercury.Common.Sockets
 				s.Connect(new System.Net.IPEndPoint(System.Net.IPAddress.Parse("127.0.0.1"), _nPort));	
 				s.Close();
 			}
-			catch{}
+			catch
+			{
+				// A failed connect still releases the socket.
+				if (s != null) s.Close();
+			}
 			// Always returns true; a failed connect is ignored, and then the accept thread stays
 			// blocked until some other client connects.
 			return true;
