@@ -237,11 +237,9 @@ namespace CALBETEC.Mercury.Common
         public void SplitFloristCode(String floristCode, out String memberCode, out String suffix)
         {
             suffix = String.Empty;
-            // The limit compared here is the value of SALE_TYPE_EVENT_ORDER, which is 11, and
-            // anything longer is cut to its first 11 characters. Changing that constant therefore
-            // also changes this split. A null floristCode throws a NullReferenceException at this
-            // point.
-            if (floristCode.Length > GeneralInfo.SALE_TYPE_EVENT_ORDER)
+            // Anything longer than 11 characters is cut to its first 11. A null floristCode throws
+            // a NullReferenceException at this point.
+            if (floristCode.Length > 11)
             {
                 floristCode = floristCode.Substring(0, 11);
             }
