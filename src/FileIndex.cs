@@ -185,13 +185,12 @@ namespace CALBETEC.Mercury.Common
 		/// <summary>
 		/// Removes all files of a group from [Mercury].[FILE_INDEX] and optionally removes the files from disk.
 		/// </summary>
-		/// <param name="fileID">The key of the file group to remove.</param>
+		/// <param name="groupID">The key of the file group to remove.</param>
 		/// <param name="deleteFromDisk">Indication of whether or not to delete the file from disk.</param>
 		/// <returns>True on success and logs any errors on failure.</returns>
-		public bool DeleteByGroupID(int fileID, bool deleteFromDisk)
+		public bool DeleteByGroupID(int groupID, bool deleteFromDisk)
 		{
-			// The parameter named fileID is passed on as the group key.
-			return DeleteByGroupID(fileID, deleteFromDisk, null);
+			return DeleteByGroupID(groupID, deleteFromDisk, null);
 		}
 
 		/// <summary>
