@@ -37,8 +37,7 @@ namespace CALBETEC.Mercury.Common
 					string state = dtCurrencySettings.Rows[0]["STATE"].ToString().ToUpper();
 					if( state.Trim().Length > 0)
 					{
-						var ui = GeneralInfo.Instance.CanadianProvinces;
-						QuebecInd = (short)(ui.IsQuebec(state)?1:0);
+						QuebecInd = (short)(GeneralInfo.Instance.CanadianProvinces.IsQuebec(state)?1:0);
 					} // end if
 				}//end if
 			} // end if
@@ -50,9 +49,9 @@ namespace CALBETEC.Mercury.Common
 					string state = dtCurrencySettings.Rows[0]["STATE"].ToString().ToUpper();
 					if( state.Trim().Length > 0)
 					{
-						var ui = GeneralInfo.Instance.CanadianProvinces;
-						CanadianInd = (short)(ui.IsCanadian(state)?1:0);
-						QuebecInd = (short)(ui.IsQuebec(state)?1:0);
+						CanadianProvinceCollection provinces = GeneralInfo.Instance.CanadianProvinces;
+						CanadianInd = (short)(provinces.IsCanadian(state)?1:0);
+						QuebecInd = (short)(provinces.IsQuebec(state)?1:0);
 					} // end if
 				}//end if
 			} // end if
