@@ -14,26 +14,26 @@ namespace CALBETEC.Mercury.Common
         /// <param name="amt">Amount</param>
         public static decimal Round(RoundingType type, decimal amt)
         {
-            decimal offset = ((decimal)0.01 / 2);
+            decimal offset = (0.01M / 2);
             switch (type)
             {
                 case RoundingType.FourFiveSplit:
                     // Decimal.Truncate cuts toward zero, so negative amounts take a negative
                     // offset to round away from zero the same way.
-                    offset = amt < 0 ? ((decimal)-0.005) : ((decimal)0.005);
+                    offset = amt < 0 ? -0.005M : 0.005M;
                     break;
                 case RoundingType.Up:
-                    offset = amt < 0 ? ((decimal)-0.009) : ((decimal)0.009);
+                    offset = amt < 0 ? -0.009M : 0.009M;
                     break;
                 case RoundingType.FiveSixSplit:
                     // 2.345 plus 0.004 is 2.349, which gives 2.34. 2.346 gives 2.35.
-                    offset = amt < 0 ? ((decimal)-0.004) : ((decimal)0.004);
+                    offset = amt < 0 ? -0.004M : 0.004M;
                     break;
                 case RoundingType.Truncate:
                     offset = 0;
                     break;
                 default:
-                    offset = ((decimal)0.01) / 2;
+                    offset = 0.01M / 2;
                     break;
             }
 
@@ -58,7 +58,7 @@ namespace CALBETEC.Mercury.Common
             if (toUSCurrency)  //convert from Foreign currency to US dollars
             {
                 // A zero rate returns 0 instead of throwing DivideByZeroException.
-                converted = (exchangeRate == 0) ? (decimal)0 : amount / exchangeRate; //to avoid divide by zero
+                converted = (exchangeRate == 0) ? 0 : amount / exchangeRate; //to avoid divide by zero
             }
             else   //Convert from US Dollars to Foreign Currency
             {
