@@ -574,8 +574,8 @@ namespace CALBETEC.Mercury.Common
 								section + "' in configuration file '" + filename + "'.  Unable to find the 'configuration' element node.");
 						}
 
-						sectionNode				= (XmlElement)xmlDoc.CreateElement(XML_ELEMENT_NAME_SECTION);
-						XmlAttribute	attribute		= (XmlAttribute)xmlDoc.CreateAttribute(XML_ATTRIBUTE_NAME_NAME);
+						sectionNode				= xmlDoc.CreateElement(XML_ELEMENT_NAME_SECTION);
+						XmlAttribute	attribute		= xmlDoc.CreateAttribute(XML_ATTRIBUTE_NAME_NAME);
 
 						if(attribute == null)
 						{
