@@ -54,8 +54,8 @@ namespace CALBETEC.Mercury.Common
 			this.ShowInTaskbar      = false;
 			// CenterParent takes effect because DoModal passes an owner to ShowDialog.
 			this.StartPosition      = FormStartPosition.CenterParent;
-			(this.m_asyncDelegate)  = work;
-			(this.m_timeout)        = timeout;
+			this.m_asyncDelegate    = work;
+			this.m_timeout          = timeout;
 		}
 		public WorkResult WorkResult
 		{
@@ -107,7 +107,7 @@ namespace CALBETEC.Mercury.Common
 			{
 				// EndInvoke rethrows any exception the work threw, which makes this catch the only
 				// path by which failures reach Error.
-				this.m_returnValue = (TRetVal)myDelegate.EndInvoke(result);
+				this.m_returnValue = myDelegate.EndInvoke(result);
 				lock (this.m_resultLock)
 				{
 					// After a timeout the dialog has already closed, and the caller may have disposed
