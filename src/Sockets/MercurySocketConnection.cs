@@ -270,7 +270,7 @@ namespace CALBETEC.Mercury.Common.Sockets
 					System.Net.Sockets.ProtocolType.Tcp);
 				// Connects over IPv4 loopback, which reaches the listener because it is bound to
 				// IPAddress.Any on the same port.
-				s.Connect(new System.Net.IPEndPoint(System.Net.IPAddress.Parse("127.0.0.1"), _nPort));	
+				s.Connect(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, _nPort));	
 				s.Close();
 			}
 			catch
