@@ -380,13 +380,12 @@ namespace CALBETEC.Mercury.Common
 				i = line;
 
 				// Go thru each byte in a line...
-				int truelen = (len - line);
-				int _len = truelen;
-				if (_len > 16)
+				int lineLength = (len - line);
+				if (lineLength > 16)
 				{
-					_len = 16;
+					lineLength = 16;
 				}
-				for (int j = 0; j < _len; j++)
+				for (int j = 0; j < lineLength; j++)
 				{
 					sb.Append(string.Format("{0:X}", data[i]) + " ");
 					// Just make a gap in the middle...
