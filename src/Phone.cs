@@ -185,7 +185,7 @@ namespace CALBETEC.Mercury.Common
         public int Save()
         {
             object result = null;
-            int saveResult = -1;
+            int saveResult = missingValue;
             
             //First, validate the object
             if ( ValidateMe() )
@@ -244,7 +244,7 @@ namespace CALBETEC.Mercury.Common
 		public int Save(MercuryDataTransaction transaction)
 		{
 			object result = null;
-			int saveResult = -1;
+			int saveResult = missingValue;
             
 			//First, validate the object
 			if ( ValidateMe() )
