@@ -49,7 +49,7 @@ namespace CALBETEC.Mercury.Common {
         {
             DataSet ds;
 			ds = Data.DataAccess.ExecuteDataset(Database.Store, CommandType.StoredProcedure, "AOPGetDeliveryZones",
-                new IDbDataParameter[]{DataAccess.CreateParameter(Database.Store, "@zoneTypes", 3)});
+                new IDbDataParameter[]{DataAccess.CreateParameter(Database.Store, "@zoneTypes", (int)LocalOrWireout.BOTH)});
 
             if ((ds == null) || (ds.Tables.Count == 0)) { throw new Exception("No delivery zones loaded"); }
             return ds.Tables[0];

@@ -60,7 +60,7 @@ namespace CALBETEC.Mercury.Common
 			get 
 			{
 				//default wire out id is 2
-				return FindByID(2);
+				return FindByID((int)GeneralInfo.DELIVERY_ZONE_WIRE_OUT);
 			}
 		}
 	
