@@ -34,7 +34,7 @@ namespace CALBETEC.Mercury.Common
 		/// ticks.
 		/// </summary>
 		private int m_timeout;
-		private TimeSpan m_elapsed = new TimeSpan(0 , 0 , 0);
+		private TimeSpan m_elapsed = TimeSpan.Zero;
 
         // required designer member field
 		private System.ComponentModel.IContainer components;
